@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+using OneP.InfinityScrollView;
+
+public class FirebasePanel : MonoBehaviour
+{
+    void Start()
+    {
+        InfinityScrollView infinity = GetComponent<OneP.InfinityScrollView.InfinityScrollView>();
+        infinity.Setup(GameManager.Instance.events.Count);
+    }
+
+    public void Back()
+    {
+        Destroy(gameObject);
+    }
+}
