@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class DownloadManager
 {
-    private string MyStorageBucket = "gs://YOUR_STORAGE_BUCKET.appspot.com/";
+    private string MyStorageBucket { get { return UpdateManager.Instance.GetMyStorageBucket(); } }
     public delegate void DownloadCallback(string name);
 	private static DownloadManager instance = null;
 	public static DownloadManager Instance

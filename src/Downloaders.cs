@@ -14,6 +14,9 @@ public class Downloaders :MonoBehaviour
 
     static Downloaders instance = null;
 
+    // The storage host that GetReferenceFromUrl writes into every URL.
+    public string host = "https://firebasestorage.googleapis.com";
+
     public static Downloaders Instance
     {
         get
@@ -38,7 +41,7 @@ public class Downloaders :MonoBehaviour
         // Adds 13 to skip ".appspot.com" (12 characters) and the slash after it.
         string resource = fullUrl.Substring(to + 13);
         resource = resource.Replace("/", "%2F").Replace(" ", "%20");
-        resource = "https://firebasestorage.googleapis.com/v0/b/" + bucket + ".appspot.com/o/" + resource + "?alt=media";
+        resource = host + "/v0/b/" + bucket + ".appspot.com/o/" + resource + "?alt=media";
         return resource;
     }
 

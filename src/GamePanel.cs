@@ -1,8 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
-public class GamePanel : MonoBehaviour {
+public class GamePanel : MonoBehaviour, IPointerClickHandler {
 	
 	public GameObject gui;
 	
@@ -29,6 +30,9 @@ public class GamePanel : MonoBehaviour {
 			gui.transform.localScale = new Vector3(gui.transform.localScale.x * adaptNumber, gui.transform.localScale.x * adaptNumber, 1.0f);
 		}
 		
+		AudioManager.Instance.PlayMusic();
+		GameManager.Instance.UnloadSnowEffect();
+
 		Native.Instance.CrashLog("StartCoroutine StartDelay");
 		StartCoroutine(StartDelay());
 	}
@@ -50,6 +54,10 @@ public class GamePanel : MonoBehaviour {
 		Input.multiTouchEnabled = false;
 		Messenger.RemoveListener("DestoryGamePanel", DestroyGamePanel);
 		Native.Instance.EnableIdle(false);
+	}
+	
+	public void OnPointerClick(PointerEventData eventData) {
+		GameLevel.Instance.OnPointerClick(scroll.content, eventData);
 	}
 	
 	public void Pause() {

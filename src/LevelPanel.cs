@@ -1,8 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 
 using OneP.InfinityScrollView;
-public class LevelPanel : MonoBehaviour {
+public class LevelPanel : MonoBehaviour, IPointerClickHandler {
 
 	public InfinityScrollView scrollView;
 	
@@ -57,6 +58,12 @@ public class LevelPanel : MonoBehaviour {
 		}
 		
 		transform.SetAsFirstSibling();
+	}
+	
+	public void OnPointerClick(PointerEventData eventData) {
+		foreach (LevelItem item in scrollView.GetComponentsInChildren<LevelItem>()) {
+			item.OnPointerClick(eventData.position);
+		}
 	}
 	
 	public void Back() {

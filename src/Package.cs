@@ -316,6 +316,7 @@ public class Packages
         }
 
         data[i].CheckReady(null);
+        Current = data[i];
 
         return true;
     }

@@ -15,7 +15,7 @@ public class UpdateManager : MonoBehaviour
 
     private int jsonCount;
     private bool isDownloadMain = false;
-    private string MyStorageBucket = "gs://game-storage.example/";
+    private string MyStorageBucket = "gs://game-storage.appspot.com/";
 
 	private enum State
 	{
