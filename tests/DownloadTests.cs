@@ -34,8 +34,14 @@ public class DownloadTests : GameTest
     [Fact]
     public void AFailedDownloadLeavesNoFileAndReportsAFault()
     {
-        MakeScene(Serve());
-        string path = Blank("levels/Level 9");
+        string storage = Serve();
+        MakeScene(storage);
+        DownloadManager.Instance.DownloadGame("Level 9", name => Assert.Fail("no callback"));
+        RunUntil(() => Logged("Download Failed: " + storage + "/v0/b/game-storage.appspot.com/o/hidd%2Fgraphs%2FLevel%209a?alt=media") == 1);
+        string path = Path.Combine(persistent, "levels", "Level 9");
+        Assert.False(File.Exists(path));
+
+        Blank("levels/Level 9");
         bool? faulted = null;
         Downloaders.Instance.GetFileAsync(Downloaders.Instance.GetReferenceFromUrl("gs://game-storage.appspot.com/hidd/graphs/Level 9a"), path)
             .ContinueWith(isFaulted => faulted = isFaulted);

@@ -78,9 +78,8 @@ public class MenuTests : GameTest
     public void J6_LevelListShowsLevelsAndStartsAnUnlockedOne()
     {
         Ship<Packages>("package.json", p => p.data[0].isNew = false);
-        Ship<Levels>("level.json", l => { l.data[0].thumb_ready = l.data[1].thumb_ready = l.data[0].game_ready = l.data[2].isNew = true; l.data[0].star_count = 3; });
+        Ship<Levels>("level.json", l => { l.data[0].thumb_ready = l.data[0].game_ready = l.data[2].isNew = true; l.data[0].star_count = 3; });
         Blank("levels/Level 1.jpg");
-        Blank("levels/Level 2.jpg");
         Blank("levels/Level 1");
         Prefabs.Level("l01");
         Boot();
@@ -90,11 +89,20 @@ public class MenuTests : GameTest
         Assert.Equal("Kitchen", panel.title.text);
         Assert.Equal(new[] { 1, 1, 1, 0, 0 }, items[0].stars1.Select(s => s.sprite.name == "choosescene_star@3x" ? 1 : 0));
         Assert.Null(items[0].images[0].material);
-        Assert.Equal("UIGrayScale", items[0].images[1].material.name);
-        Assert.False(items[0].stars2[0].transform.parent.gameObject.activeSelf);
+        Assert.Equal("choosescene_pic_msk2@3x", items[0].images[1].sprite.name);
         Assert.Equal("choosescene_pic_msk2@3x", items[1].images[0].sprite.name);
         Assert.True(items[1].newLevels[0].activeSelf);
         Assert.False(items[1].displays[1].activeSelf);
+
+        Blank("levels/Level 2.jpg");
+        Blank("levels/Level 3.jpg");
+        Levels.Instance.data[1].thumb_ready = Levels.Instance.data[2].thumb_ready = true;
+        Messenger.DispatchEvent("ThumbReady");
+        Frames(1);
+        Assert.Equal("UIGrayScale", items[0].images[1].material.name);
+        Assert.NotEqual("choosescene_pic_msk2@3x", items[0].images[1].sprite.name);
+        Assert.NotEqual("choosescene_pic_msk2@3x", items[1].images[0].sprite.name);
+        Assert.False(items[0].stars2[0].transform.parent.gameObject.activeSelf);
 
         TapLevel(panel, 1);
         Frames(2);
@@ -115,6 +123,8 @@ public class MenuTests : GameTest
         TapLevel(panel, 0);
         AdsLoading loading = Find<AdsLoading>("/Canvas/AdsLoading");
         Assert.True(loading.progress.activeSelf);
+        Messenger.DispatchEvent<float>("Downloading", 0.5f);
+        Assert.Equal(0.5f, loading.progressBar.fillAmount);
         RunUntil(() => loading.progressBar.fillAmount == 1f);
         PressPlay();
         Assert.True(Levels.Instance.data[0].game_ready);

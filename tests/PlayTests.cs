@@ -12,6 +12,7 @@ public class PlayTests : GameTest
         Boot();
         Prefabs.Level("l01");
         Blank("levels/Level 1");
+        Blank("packages/kitchen");
         GameManager.Instance.LoadAssetLevelSync();
         Frames(1);
         return GameLevel.Instance;
@@ -29,7 +30,7 @@ public class PlayTests : GameTest
 
     static void FindAll(GameLevel level)
     {
-        while (Words.childCount > 0)
+        for (int i = 0; i < 15 && Words.childCount > 0; i++)
         {
             Tap(level.transform.Find(Words.GetChild(0).name).position);
             StandIn.Run(0.3f);
@@ -41,6 +42,8 @@ public class PlayTests : GameTest
     public void J7_TappingListedObjectsFindsThemUntilTheLevelIsComplete()
     {
         GameLevel level = StartLevel();
+        Frames(1);
+        Assert.Equal("kitchen", AudioManager.Instance.GetComponent<AudioSource>().clip.name);
         Assert.Equal(15, Words.childCount);
         Assert.Equal(15, Words.Cast<Transform>().Select(w => w.name).Distinct().Count());
         string first = Words.GetChild(0).name;

@@ -54,21 +54,21 @@ public class UITests : GameTest
         page.OnBeginDrag(Pointer(500, 500));
         page.OnDrag(Pointer(400, 500));
         page.OnEndDrag(Pointer(400, 500));
-        StandIn.Run(1.5f);
+        StandIn.Run(0.3f);
+        Assert.InRange(page.content.anchoredPosition.x, -2999f, -2200f);
+        StandIn.Run(1.2f);
         Assert.Equal(1, page.currentPage);
         Assert.Equal(new[] { "6", "0", "1", "2", "3" }, Slots(page));
         Assert.Equal(new[] { "off", "on" }, marks.Take(2).Select(m => m.sprite.name));
 
-        page.OnBeginDrag(Pointer(200, 200));
-        StandIn.Run(0.5f);
-        page.OnDrag(Pointer(900, 200));
-        page.OnEndDrag(Pointer(900, 200));
-        StandIn.Run(1.5f);
-        page.OnBeginDrag(Pointer(200, 200));
-        StandIn.Run(0.5f);
-        page.OnDrag(Pointer(900, 200));
-        page.OnEndDrag(Pointer(900, 200));
-        StandIn.Run(1.5f);
+        for (int i = 0; i < 2; i++)
+        {
+            page.OnBeginDrag(Pointer(200, 200));
+            StandIn.Run(0.5f);
+            page.OnDrag(Pointer(900, 200));
+            page.OnEndDrag(Pointer(900, 200));
+            StandIn.Run(1.5f);
+        }
         Assert.Equal(6, page.currentPage);
         Assert.Equal("on", marks[6].sprite.name);
         Assert.Equal(-2000f, page.content.anchoredPosition.x);
