@@ -100,6 +100,22 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void NewLevelsStayFlaggedOnlyInThemesThatAreNotNew()
+    {
+        Ship<Packages>("package.json", p => p.data[0].isNew = false);
+        MakeScene();
+        Levels newer = JsonUtility.FromJson<Levels>(File.ReadAllText(Path.Combine(repo, "StreamingAssets", "data", "level.json")));
+        newer.data.Add(new Level { name = "Level 9", packages = new[] { 1 }, words_data = newer.data[0].words_data });
+        newer.data.Add(new Level { name = "Level 10", packages = new[] { 2 }, words_data = newer.data[0].words_data });
+        Levels.Instance.Update(newer);
+        Packages.Instance.PackUpLevels();
+        Assert.True(Packages.Instance.data[0].levels.Last().isNew);
+        Assert.Equal("Level 9", Packages.Instance.data[0].levels.Last().name);
+        Assert.False(Packages.Instance.data[1].levels.Last().isNew);
+        Assert.Equal("l09", Packages.Instance.data[0].levels.Last().PrefabName());
+    }
+
+    [Fact]
     public void ForcedUpdateVersionStopsTheUpdate()
     {
         MakeScene(Serve(Storage(2, 2, 2)));

@@ -9,15 +9,10 @@ public class FirebaseStorageServer : IDisposable
     readonly string root;
     readonly HttpListener listener = new HttpListener();
 
-    public int Port { get; }
-    public string Folder { get { return root; } }
-    public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
-
     public FirebaseStorageServer(string folder, int port)
     {
         root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-        Port = port;
-        listener.Prefixes.Add(BaseUrl);
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
     }
 
     public void Start()
@@ -58,7 +53,7 @@ public class FirebaseStorageServer : IDisposable
         HttpListenerResponse response = context.Response;
         try
         {
-            string file = context.Request.HttpMethod == "GET" || context.Request.HttpMethod == "HEAD" ? Resolve(context.Request.RawUrl) : null;
+            string file = context.Request.HttpMethod == "GET" ? Resolve(context.Request.RawUrl) : null;
             if (file == null)
             {
                 response.StatusCode = 404;
@@ -72,7 +67,7 @@ public class FirebaseStorageServer : IDisposable
             response.StatusCode = 200;
             response.ContentType = "application/octet-stream";
             response.ContentLength64 = stream.Length;
-            if (context.Request.HttpMethod == "GET") await stream.CopyToAsync(response.OutputStream);
+            await stream.CopyToAsync(response.OutputStream);
         }
         catch (Exception)
         {

@@ -16,8 +16,6 @@ public class AdsPlugin
     static AdsPluginRunner runner;
     string gameObjectName;
 
-    public AdsPlugin() { }
-
     public void SetGameObjectName(string name)
     {
         gameObjectName = name;

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBA4444 = 13 }
+    public enum TextureFormat { RGBA4444 = 13 }
 
     public class Texture : Object
     {
@@ -17,41 +17,24 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-        public byte[] imageBytes { get; private set; }      // stand-in only: what LoadImage was given
-
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
-        {
-            format = textureFormat;
-        }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
-        public bool LoadImage(byte[] data)
-        {
-            imageBytes = data;
-            return true;
-        }
+        public bool LoadImage(byte[] data) => true;
     }
 
     public sealed class Sprite : Object
     {
-        Vector2 m_Pivot;
-
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector2 pivot => new Vector2(m_Pivot.x * rect.width, m_Pivot.y * rect.height);   // in pixels
+        public float pixelsPerUnit { get; } = 100f;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, m_Pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+            return new Sprite { rect = rect, name = texture?.name ?? "" };
         }
     }
 
-    public sealed class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public sealed class AudioClip : Object { }
 
     public class Material : Object { }
 
@@ -65,7 +48,6 @@ namespace UnityEngine
         public bool isPlaying => m_Playing;
         public void Play() { m_Playing = clip is not null; }
         public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
     }
 
     // There is no camera in the stand-in.
@@ -76,15 +58,13 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
-        public Camera worldCamera { get; set; }
+        public Camera worldCamera { get; }
     }
 
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => (T)Assets.Load(path, typeof(T));
-        public static Object Load(string path) => Assets.Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => Assets.Load(path, systemTypeInstance);
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation(true);
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
     public class AssetBundle : Object
@@ -96,8 +76,6 @@ namespace UnityEngine
         }
 
         public T LoadAsset<T>(string name) where T : Object => (T)Assets.Load(name, typeof(T));
-        public Object LoadAsset(string name) => Assets.Load(name, typeof(Object));
-        public Object LoadAsset(string name, Type type) => Assets.Load(name, type);
 
         // The bundle object goes away, as in Unity; the shared asset table is left as it is.
         public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }

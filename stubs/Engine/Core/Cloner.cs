@@ -18,13 +18,8 @@ namespace UnityEngine
         internal static Object Instantiate(Object original, Transform parent)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source is null)
-            {
-                Object copy = original.ShallowCopy();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            // The scripts instantiate only GameObjects and components.
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
 
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<GameObject> sources = Scene.Hierarchy(source);

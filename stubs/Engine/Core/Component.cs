@@ -19,14 +19,10 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -56,12 +52,8 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Scene.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Scene.StopCoroutines(this, co => co.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Scene.StopCoroutines(this, co => co == routine);
-        public void StopAllCoroutines() => Scene.StopCoroutines(this, co => true);
 
         public void Invoke(string methodName, float time) => Scene.Invoke(this, methodName, time);
-        public void CancelInvoke() => Scene.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Scene.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Scene.IsInvoking(this, methodName);
     }
 }

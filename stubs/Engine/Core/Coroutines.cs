@@ -1,41 +1,28 @@
 // Stand-in for the Unity engine: coroutines and what they may yield (null, WaitForSeconds,
-// CustomYieldInstruction, AsyncOperation, a nested IEnumerator, another Coroutine).
+// CustomYieldInstruction, a nested IEnumerator).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        bool m_Done;
-
-        public AsyncOperation() { }
-        internal AsyncOperation(bool done) { m_Done = done; }
-
-        public virtual bool isDone => m_Done;
-        public virtual float progress => isDone ? 1f : 0f;
-    }
+    // Returned by calls whose result the scripts never look at.
+    public class AsyncOperation { }
 
     // A running coroutine: a stack of enumerators (nested IEnumerators run as sub-coroutines)
     // and what the top one waits for.
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
@@ -44,8 +31,6 @@ namespace UnityEngine
 
         int waitFrame;
         double waitUntil = double.NegativeInfinity;
-        Coroutine waitCoroutine;
-        AsyncOperation waitOperation;
         CustomYieldInstruction waitCustom;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -61,13 +46,10 @@ namespace UnityEngine
             stack.Clear();
         }
 
-        // Polled once a frame.
         internal bool Ready()
         {
             try
             {
-                if (waitCoroutine != null) return waitCoroutine.done;
-                if (waitOperation != null) return waitOperation.isDone;
                 if (waitCustom != null) return !waitCustom.keepWaiting;
                 return Time.frameCount > waitFrame && Time.s_Time + Scene.Eps >= waitUntil;
             }
@@ -82,8 +64,6 @@ namespace UnityEngine
         // Runs the coroutine up to its next yield that waits (or to its end).
         internal void Step()
         {
-            waitCoroutine = null;
-            waitOperation = null;
             waitCustom = null;
             waitUntil = double.NegativeInfinity;
             try
@@ -116,13 +96,6 @@ namespace UnityEngine
             {
                 case WaitForSeconds w:
                     waitUntil = Time.s_Time + w.m_Seconds;
-                    return true;
-                case Coroutine c:
-                    if (c.done) return false;
-                    waitCoroutine = c;
-                    return true;
-                case AsyncOperation op:
-                    waitOperation = op;
                     return true;
                 case CustomYieldInstruction custom:
                     if (!custom.keepWaiting) return false;

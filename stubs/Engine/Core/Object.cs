@@ -17,7 +17,6 @@ namespace UnityEngine
         public Object() { m_InstanceID = Interlocked.Increment(ref s_NextID); }
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => m_InstanceID;
 
         // A destroyed object compares equal to null and is false in `if (obj)`, as in Unity.
         internal static bool IsNull(Object o) => o is null || o.m_Destroyed;
@@ -42,19 +41,8 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => Scene.QueueDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Scene.DestroyNow(obj);
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent);
-
-        // A shallow copy with its own instance id (Instantiate of an asset that is no GameObject).
-        internal Object ShallowCopy()
-        {
-            var copy = (Object)MemberwiseClone();
-            copy.m_InstanceID = Interlocked.Increment(ref s_NextID);
-            copy.m_Destroyed = false;
-            return copy;
-        }
     }
 
     public sealed class GameObject : Object
@@ -65,12 +53,7 @@ namespace UnityEngine
         [NonSerialized] internal bool m_IsAsset;      // set on the root of a prefab given to StandIn.AddAsset
         [NonSerialized] internal bool m_Destroying;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool sceneRoot)
         {
@@ -117,9 +100,6 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (typeof(Transform).IsAssignableFrom(componentType)) return m_Transform;
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAbstract && !t.IsInterface && GetComponent(t) is null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(componentType, true);
             // Copied onto itself: as Unity's serializer, a new component has no null serialized
             // arrays, lists or [Serializable] class fields (a Page's onPageChange event, say).
@@ -182,8 +162,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) => Scene.SendMessage(this, methodName, null, false);
-        public void SendMessage(string methodName, object value) => Scene.SendMessage(this, methodName, value, true);
+        public void SendMessage(string methodName, object value) => Scene.SendMessage(this, methodName, value);
 
         // "/Canvas/GamePanel" or "Canvas/GamePanel" is a path from the scene roots; a plain name
         // finds the first active scene object with that name anywhere.

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float time => (float)s_Time;
         public static float realtimeSinceStartup => (float)s_Time;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;     // kept only
 
         internal static void Advance(float dt)
         {
@@ -28,14 +27,12 @@ namespace UnityEngine
             s_Time = 0;
             deltaTime = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -59,13 +56,11 @@ namespace UnityEngine
         public static int height { get; set; } = 1125;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -89,11 +84,8 @@ namespace UnityEngine
         public static readonly List<string> messages = new List<string>();
 
         public static void Log(object message) => Write(Text(message), false);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(Text(message), true);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(Text(message), true);
-        public static void LogError(object message, Object context) => LogError(message);
 
         public static void LogException(Exception exception)
         {

@@ -30,8 +30,6 @@ namespace UnityEngine
             public long sequence;
         }
 
-        // ---- reflection --------------------------------------------------------------------
-
         // A method by name and parameter count, public or not, declared anywhere up the hierarchy.
         internal static MethodInfo FindMethod(Type type, string name, int paramCount)
         {
@@ -46,32 +44,21 @@ namespace UnityEngine
         }
 
         // Calls a method; an exception is logged and play goes on, as in Unity.
-        internal static object Call(object target, MethodInfo m, object[] args)
+        internal static void Call(object target, MethodInfo m, object[] args)
         {
-            try { return m.Invoke(target, args); }
+            try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             catch (Exception e) { Debug.LogException(e); }
-            return null;
         }
 
         internal static void Message(MonoBehaviour mb, string name)
         {
             MethodInfo m = FindMethod(mb.GetType(), name, 0);
             if (m == null) return;
-            if (Call(mb, m, null) is IEnumerator routine && name == "Start") mb.StartCoroutine(routine);
+            Call(mb, m, null);
         }
 
-        internal static void Broadcast(string name, object arg)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (!mb.m_OnEnabled || mb.m_Destroyed) continue;
-                MethodInfo m = FindMethod(mb.GetType(), name, 1);
-                if (m != null) Call(mb, m, new[] { arg });
-            }
-        }
-
-        internal static void SendMessage(GameObject go, string methodName, object value, bool hasValue)
+        internal static void SendMessage(GameObject go, string methodName, object value)
         {
             if (!go.activeInHierarchy) return;
             bool received = false;
@@ -79,18 +66,13 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour mb) || mb.m_Destroyed) continue;
                 Type t = mb.GetType();
-                MethodInfo m = hasValue ? FindMethod(t, methodName, 1) ?? FindMethod(t, methodName, 0)
-                                        : FindMethod(t, methodName, 0) ?? FindMethod(t, methodName, 1);
+                MethodInfo m = FindMethod(t, methodName, 1) ?? FindMethod(t, methodName, 0);
                 if (m == null) continue;
                 received = true;
-                ParameterInfo[] ps = m.GetParameters();
-                object arg = hasValue ? value : ps.Length == 1 && ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null;
-                Call(mb, m, ps.Length == 0 ? null : new[] { arg });
+                Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
             if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-
-        // ---- hierarchy and activation -------------------------------------------------------
 
         internal static List<GameObject> Hierarchy(GameObject root)
         {
@@ -189,8 +171,6 @@ namespace UnityEngine
             else if (mb.m_Awoken) Awaken(mb);
         }
 
-        // ---- destroy ------------------------------------------------------------------------
-
         internal static void QueueDestroy(Object obj, float t)
         {
             if (obj is null) return;
@@ -256,8 +236,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- coroutines and invokes ---------------------------------------------------------
-
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null || mb.m_Destroyed) return null;
@@ -303,10 +281,7 @@ namespace UnityEngine
         }
 
         internal static void CancelInvoke(MonoBehaviour mb, string name) =>
-            invokes.RemoveAll(i => ReferenceEquals(i.owner, mb) && (name == null || i.name == name));
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name) =>
-            invokes.Any(i => ReferenceEquals(i.owner, mb) && (name == null || i.name == name));
+            invokes.RemoveAll(i => ReferenceEquals(i.owner, mb) && i.name == name);
 
         static void RunInvokes()
         {
@@ -314,8 +289,6 @@ namespace UnityEngine
             foreach (Invocation i in due)
                 if (invokes.Remove(i) && !i.owner.m_Destroyed) Call(i.owner, i.method, null);
         }
-
-        // ---- the frame ----------------------------------------------------------------------
 
         internal static void RunFrame(float deltaTime)
         {
@@ -389,9 +362,5 @@ namespace UnityEngine
             AddAsset(path, go);
             return go;
         }
-
-        // Sends OnApplicationPause(bool) / OnApplicationFocus(bool) to every active behaviour.
-        public static void ApplicationPause(bool paused) => Scene.Broadcast("OnApplicationPause", paused);
-        public static void ApplicationFocus(bool focused) => Scene.Broadcast("OnApplicationFocus", focused);
     }
 }

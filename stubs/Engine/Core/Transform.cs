@@ -15,11 +15,7 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => m_Parent;
-            set => SetParent(value);
-        }
+        public Transform parent => m_Parent;
 
         public Transform root
         {
@@ -31,9 +27,7 @@ namespace UnityEngine
             }
         }
 
-        // In this stand-in the local values are kept whatever worldPositionStays says.
-        public void SetParent(Transform p) => SetParent(p, true);
-        public void SetParent(Transform p, bool worldPositionStays) => Scene.Reparent(this, p);
+        public void SetParent(Transform p) => Scene.Reparent(this, p);
 
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
@@ -44,9 +38,6 @@ namespace UnityEngine
                 if (ReferenceEquals(t, p)) return true;
             return false;
         }
-
-        public int GetSiblingIndex() =>
-            m_Parent is not null ? m_Parent.m_Children.IndexOf(this) : Math.Max(0, Scene.roots.IndexOf(gameObject));
 
         public void SetSiblingIndex(int index)
         {
@@ -61,7 +52,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         // A snapshot, so the loop body may change the child list.
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();

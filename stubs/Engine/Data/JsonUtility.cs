@@ -15,42 +15,23 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            object result = FromJson(json, typeof(T));
-            return result == null ? default(T) : (T)result;
-        }
-
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (type == null) throw new ArgumentNullException(nameof(type));
-            CheckTopLevel(type);
-            object obj = Activator.CreateInstance(type, nonPublic: true);
+            if (string.IsNullOrEmpty(json)) return default(T);
+            CheckTopLevel(typeof(T));
+            object obj = Activator.CreateInstance(typeof(T), nonPublic: true);
             Populate(json, obj);
-            return obj;
+            return (T)obj;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrEmpty(json)) return;
-            CheckTopLevel(objectToOverwrite.GetType());
-            Populate(json, objectToOverwrite);
-        }
-
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             Type t = obj.GetType();
             if (t.IsPrimitive || t == typeof(string) || t.IsEnum || t.IsArray || IsList(t))
                 return "{}"; // Unity only serializes objects at the top level
             var sb = new StringBuilder();
-            WriteObject(sb, obj, prettyPrint, 0);
+            WriteObject(sb, obj, 0);
             return sb.ToString();
         }
-
-        // ---------- reading ----------
 
         static void CheckTopLevel(Type type)
         {
@@ -163,9 +144,7 @@ namespace UnityEngine
             return null;
         }
 
-        // ---------- writing ----------
-
-        static void WriteObject(StringBuilder sb, object obj, bool pretty, int depth)
+        static void WriteObject(StringBuilder sb, object obj, int depth)
         {
             sb.Append('{');
             bool first = true;
@@ -176,16 +155,14 @@ namespace UnityEngine
                 if (IsSerializableClass(ft) && depth + 1 >= MaxDepth) continue;
                 if (!first) sb.Append(',');
                 first = false;
-                NewLine(sb, pretty, depth + 1);
                 WriteString(sb, f.Name);
-                sb.Append(pretty ? ": " : ":");
-                WriteValue(sb, f.GetValue(obj), ft, pretty, depth + 1);
+                sb.Append(':');
+                WriteValue(sb, f.GetValue(obj), ft, depth + 1);
             }
-            if (!first) NewLine(sb, pretty, depth);
             sb.Append('}');
         }
 
-        static void WriteValue(StringBuilder sb, object v, Type t, bool pretty, int depth)
+        static void WriteValue(StringBuilder sb, object v, Type t, int depth)
         {
             if (t == typeof(string)) WriteString(sb, (string)v ?? "");
             else if (t == typeof(bool)) sb.Append((bool)v ? "true" : "false");
@@ -202,25 +179,17 @@ namespace UnityEngine
                     foreach (object item in (IEnumerable)v)
                     {
                         if (n++ > 0) sb.Append(',');
-                        NewLine(sb, pretty, depth + 1);
-                        WriteValue(sb, item, et, pretty, depth + 1);
+                        WriteValue(sb, item, et, depth + 1);
                     }
-                if (n > 0) NewLine(sb, pretty, depth);
                 sb.Append(']');
             }
-            else WriteObject(sb, v ?? Activator.CreateInstance(t, nonPublic: true), pretty, depth); // Unity writes a null class as its defaults
+            else WriteObject(sb, v ?? Activator.CreateInstance(t, nonPublic: true), depth); // Unity writes a null class as its defaults
         }
 
         static string FormatReal(string s)
         {
             if (s.IndexOf('.') >= 0 || s.IndexOf('E') >= 0 || s.IndexOf('N') >= 0 || s.IndexOf('I') >= 0) return s;
             return s + ".0";
-        }
-
-        static void NewLine(StringBuilder sb, bool pretty, int depth)
-        {
-            if (!pretty) return;
-            sb.Append('\n').Append(' ', depth * 4);
         }
 
         static void WriteString(StringBuilder sb, string s)
@@ -245,8 +214,6 @@ namespace UnityEngine
             }
             sb.Append('"');
         }
-
-        // ---------- type rules ----------
 
         static readonly Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
 

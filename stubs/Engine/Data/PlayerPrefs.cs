@@ -20,21 +20,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-        public static bool HasKey(string key)
-        {
-            lock (sync) { EnsureLoaded(); return key != null && values.ContainsKey(key); }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (sync) { EnsureLoaded(); if (key != null && values.Remove(key)) Write(); }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (sync) { EnsureLoaded(); values.Clear(); Write(); }
-        }
-
         public static void Save()
         {
             lock (sync) { EnsureLoaded(); Write(); }

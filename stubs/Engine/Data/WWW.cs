@@ -6,20 +6,16 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
 
         readonly byte[] data;
         Texture2D tex;
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
-        public override bool keepWaiting { get { return !isDone; } }
-        public float progress { get { return 1f; } }
         public string error { get; private set; }
-        public byte[] bytes { get { return data ?? new byte[0]; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
+        byte[] bytes { get { return data ?? new byte[0]; } }
 
         public string text
         {
@@ -46,7 +42,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             try
             {
                 if (url != null && (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
@@ -69,11 +64,10 @@ namespace UnityEngine
             }
         }
 
-        // Accepts a plain path, file:// URL or jar:file:// URL.
-        internal static string LocalPath(string url)
+        // Accepts a plain path or a file:// URL.
+        static string LocalPath(string url)
         {
             if (string.IsNullOrEmpty(url)) return url ?? "";
-            if (url.StartsWith("jar:", StringComparison.OrdinalIgnoreCase)) url = url.Substring(4);
             if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
                 return Uri.TryCreate(url, UriKind.Absolute, out Uri u) ? u.LocalPath : url.Substring(url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? 7 : 5);
             return url;

@@ -11,11 +11,9 @@ namespace UnityEngine.UI
         public bool m_Interactable = true;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-        public virtual bool IsInteractable() { return m_Interactable; }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -23,16 +21,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-        // A left click on an active, enabled and interactable button invokes onClick.
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-                return;
-            if (!IsActive() || !IsInteractable())
-                return;
-            m_OnClick.Invoke();
-        }
     }
 
     public class CanvasScaler : UIBehaviour
@@ -47,9 +35,7 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : UIBehaviour
     {
         public Vector2 m_CellSize = new Vector2(100, 100);
-        public Vector2 m_Spacing = new Vector2(0, 0);
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
     }
 }
