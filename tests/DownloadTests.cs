@@ -66,13 +66,13 @@ public class DownloadTests : GameTest
         File.Copy(Path.Combine(repo, "stubs", "storage", "hidd", "packages", "kitchen.jpg"), Path.Combine(folder, "hidd", "packages", "kitchen.jpg"));
         MakeScene(Serve(folder));
         Find<UpdateManager>("/Global").enabled = false;
+        bool ready = false;
+        Messenger.AddListener("PackageReady", () => ready = true);
         Package kitchen = Packages.Instance.data[0];
-        string ready = null;
-        DownloadManager.Instance.DownloadPackage("kitchen", name => ready = name);
         RunUntil(() => kitchen.thumb_ready);
         Frames(10);
         Assert.False(kitchen.music_ready);
-        Assert.Null(ready);
+        Assert.False(ready);
 
         Assert.True(Packages.Instance.CheckThumbReady("kitchen"));
         Assert.True(kitchen.music_ready);

@@ -73,11 +73,10 @@ public class ServiceTests : GameTest
         Sprite icon = cache.GetSprite(theme, "theme_icon");
         Assert.Same(icon, cache.GetSprite(theme, "theme_icon"));
         cache.GetSprite(level, "l01_pic");
-        IList<object> reses = ((System.Collections.IEnumerable)typeof(Cache).GetField("reses", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache)).Cast<object>().ToList();
+        System.Collections.IList reses = (System.Collections.IList)typeof(Cache).GetField("reses", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache);
         Assert.Equal(2, reses.Count);
         cache.UnloadLevel("garden");
-        reses = ((System.Collections.IEnumerable)typeof(Cache).GetField("reses", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache)).Cast<object>().ToList();
-        Assert.Single(reses);
+        Assert.Equal(1, reses.Count);
         Assert.Null(cache.GetSprite(Path.Combine(persistent, "levels", "none"), "x"));
     }
 
