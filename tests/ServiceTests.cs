@@ -76,7 +76,7 @@ public class ServiceTests : GameTest
         System.Collections.IList reses = (System.Collections.IList)typeof(Cache).GetField("reses", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache);
         Assert.Equal(2, reses.Count);
         cache.UnloadLevel("garden");
-        Assert.Equal(1, reses.Count);
+        Assert.Single(reses);
         Assert.Null(cache.GetSprite(Path.Combine(persistent, "levels", "none"), "x"));
     }
 
