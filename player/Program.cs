@@ -1,7 +1,9 @@
 /*
- * What the Unity player and the game's scene would do: set the stand-in's paths and screen, make the
- * scene's roots ("Canvas" with GameCanvasScript, "Global" with the managers that live there), then
- * run frames in real time for the seconds given. The log goes to the console.
+ * What the Unity player and the game's scene would do: set the stand-in's paths and screen, put the
+ * placeholder prefabs (Prefabs.cs) in the stand-in's asset table, make the scene's roots ("Canvas"
+ * with GameCanvasScript, "Global" with the managers that live there), then run frames in real time
+ * for the seconds given. The log goes to the console; nothing is drawn, so the last line names the
+ * screens open under Canvas.
  *
  * dotnet run --project player -- [seconds] [storage address]
  */
@@ -9,6 +11,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,11 +42,14 @@ public static class Player
             last = now;
         }
         Console.WriteLine("Player stopped after " + seconds + " s; data in " + Application.persistentDataPath);
+        Console.WriteLine("Open screens: " + string.Join(", ", GameObject.Find("/Canvas").transform.Cast<Transform>().Select(t => t.name)));
     }
 
     // The scene's roots, as the game's scene holds them.
     public static void MakeScene(string storage)
     {
+        Prefabs.Build();
+
         GameObject global = new GameObject("Global");
         global.AddComponent<Cache>();
         global.AddComponent<Downloaders>().host = storage;

@@ -81,7 +81,6 @@ public class MenuTests : GameTest
         Ship<Levels>("level.json", l => { l.data[0].thumb_ready = l.data[0].game_ready = l.data[2].isNew = true; l.data[0].star_count = 3; });
         Blank("levels/Level 1.jpg");
         Blank("levels/Level 1");
-        Prefabs.Level("l01");
         Boot();
         LevelPanel panel = Open<LevelPanel>("LevelPanel");
         LevelItem[] items = panel.scrollView.GetComponentsInChildren<LevelItem>();
@@ -116,7 +115,6 @@ public class MenuTests : GameTest
     [Fact]
     public void AnUnreadyLevelDownloadsWithProgressThenStarts()
     {
-        Prefabs.Level("l01");
         Boot(Serve());
         Find<UpdateManager>("/Global").enabled = false;
         LevelPanel panel = Open<LevelPanel>("LevelPanel");

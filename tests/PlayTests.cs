@@ -10,7 +10,6 @@ public class PlayTests : GameTest
     GameLevel StartLevel()
     {
         Boot();
-        Prefabs.Level("l01");
         Blank("levels/Level 1");
         Blank("packages/kitchen");
         GameManager.Instance.LoadAssetLevelSync();
@@ -148,7 +147,6 @@ public class PlayTests : GameTest
         Assert.All(complete.padStars, pad => Assert.False(pad));
         RunUntil(() => complete.bigStars.Any(star => star.transform.Find("StarRay")));
 
-        Prefabs.Level("l02");
         Blank("levels/Level 2");
         Levels.Instance.data[1].game_ready = true;
         complete.Next();

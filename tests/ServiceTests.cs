@@ -109,7 +109,6 @@ public class ServiceTests : GameTest
         Boot();
         GameManager.Instance.DynamicLoadObject("ThemePanel");
         Assert.Equal(snow, GameObject.Find("/Canvas/snowEffect1") != null && GameObject.Find("/Canvas/snowEffect2") != null);
-        Prefabs.Level("l01");
         Blank("levels/Level 1");
         GameManager.Instance.LoadAssetLevelSync();
         Frames(2);

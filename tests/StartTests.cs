@@ -27,7 +27,7 @@ public class StartTests : GameTest
     [Theory]
     [InlineData(2048, 1536, false, false, 2048f, 1536f)]
     [InlineData(2436, 1125, true, true, 2436f, 1125f)]
-    public void LayoutIsPickedFromTheScreen(int width, int height, bool phone, bool iPhoneX, float designWidth, float designHeight)
+    public void LayoutIsPickedFromTheScreenAndALevelStartsInIt(int width, int height, bool phone, bool iPhoneX, float designWidth, float designHeight)
     {
         Screen.width = width;
         Screen.height = height;
@@ -36,6 +36,14 @@ public class StartTests : GameTest
         Assert.Equal(iPhoneX, GameManager.Instance.IsIPhoneX);
         Assert.Equal(new Vector2(designWidth, designHeight), GameObject.Find("/Canvas").GetComponent<CanvasScaler>().referenceResolution);
         Assert.Equal(designWidth, Constants.designWidth);
+
+        Blank("levels/Level 1");
+        GameManager.Instance.LoadAssetLevelSync();
+        Frames(1);
+        string screen = iPhoneX ? "/Canvas/GamePanelX" : "/Canvas/GamePanel";
+        Assert.Equal(15, GameObject.Find(screen + "/GUI/ScrollView/Grid/Words").transform.childCount);
+        StandIn.Run(2f);
+        Assert.InRange(GameTimer.Instance.RunnigTime, 0.5f, 1.5f);
     }
 
     [Fact]

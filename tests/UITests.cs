@@ -6,20 +6,22 @@ using Xunit;
 
 public class UITests : GameTest
 {
-    // A horizontal Page over five 1000-wide slots, each slot named after the page it shows.
-    static Page MakePage(int pages)
+    // A Page over five 1000 x 500 slots, side by side or one under the other, each slot named after
+    // the page it shows.
+    static Page MakePage(int pages, bool vertical = false)
     {
         GameObject go = new GameObject("Page");
         go.AddComponent<Image>();
         Page page = go.AddComponent<Page>();
-        page.vertical = false;
+        page.horizontal = !vertical;
+        page.vertical = vertical;
         page.viewport = go.GetComponent<RectTransform>();
         page.viewport.sizeDelta = new Vector2(1000, 500);
         page.content = Prefabs.Node(go, "Content").GetComponent<RectTransform>();
         for (int i = 0; i < 5; i++)
         {
             RectTransform slot = Prefabs.Node(go, "Content/Slot" + i).GetComponent<RectTransform>();
-            slot.anchoredPosition = new Vector2(i * 1000, 0);
+            slot.anchoredPosition = vertical ? new Vector2(0, i * -500) : new Vector2(i * 1000, 0);
             slot.sizeDelta = new Vector2(1000, 500);
         }
         page.onPageViewRender.AddListener((previous, slot, index) => { if (!previous) slot.name = index.ToString(); });
@@ -74,14 +76,33 @@ public class UITests : GameTest
         Assert.Equal(-2000f, page.content.anchoredPosition.x);
     }
 
-    [Fact]
-    public void ASmallSlowDragStaysOnThePage()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void PageWrapsEitherWayOnFlicksAndStaysOnASmallSlowDrag(bool vertical)
     {
-        Page page = MakePage(3);
-        page.OnBeginDrag(Pointer(500, 500));
+        Page page = MakePage(4, vertical);
+        Image[] marks = page.pageIndicator.GetComponentsInChildren<Image>();
+        // The next page is a flick up on a vertical Page, to the left on a horizontal one.
+        Vector2 next = vertical ? new Vector2(0, 100) : new Vector2(-100, 0);
+        int[] pages = { 1, 2, 3, 0, 3, 2, 1, 0 };
+        for (int i = 0; i < pages.Length; i++)
+        {
+            PointerEventData flick = new PointerEventData(null) { position = i < 4 ? next : -next };
+            page.OnBeginDrag(new PointerEventData(null));
+            page.OnDrag(flick);
+            page.OnEndDrag(flick);
+            StandIn.Run(1.5f);
+            Assert.Equal(pages[i], page.currentPage);
+            Assert.Equal(pages[i].ToString(), Slots(page)[2]);
+            Assert.Equal("on", marks[pages[i]].sprite.name);
+        }
+
+        page.OnBeginDrag(new PointerEventData(null));
         StandIn.Run(0.5f);
-        page.OnDrag(Pointer(200, 500));
-        page.OnEndDrag(Pointer(200, 500));
+        PointerEventData slow = new PointerEventData(null) { position = next * 2 };
+        page.OnDrag(slow);
+        page.OnEndDrag(slow);
         StandIn.Run(1.5f);
         Assert.Equal(0, page.currentPage);
     }

@@ -332,13 +332,14 @@ namespace UnityEngine.UI
                 if (Mathf.Abs(content.anchoredPosition.y - m_end.y) > 1)
                 {
                     // Vertical moves approach m_end by the pageDamp fraction each frame until
-                    // within 1 unit, then snap. This branch ends without calling Render.
+                    // within 1 unit, then snap, and Render recentres the slots.
                     Vector2 pos = Vector2.Lerp(content.anchoredPosition, m_end, pageDamp);
 					SetContentAnchoredPosition (pos);
                 }
                 else
                 {
 					SetContentAnchoredPosition (m_end);
+                    Render();
                     _enableUpdate = false;
                     onScrollOver.Invoke();
                 }
@@ -405,8 +406,6 @@ namespace UnityEngine.UI
 
         public bool HasNextPage()
         {
-            // Without a Render in between, at most two moves can be made from the centre; for
-            // example, slot 2 goes to 3, then 4, and then stops.
             return m_currentRealPage < m_totalRealPage;
         }
 
