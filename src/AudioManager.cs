@@ -95,6 +95,7 @@ public class AudioManager:MonoBehaviour
     }
     public void PlaySound(string name)
     {
+        soundSource.clip = null;
         for(int i =  0 ; i < fixedSound.Length; i++)
         {
             var temp = fixedSound[i];

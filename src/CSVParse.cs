@@ -120,9 +120,8 @@ public class CSVParse
 
                 string text = pData[i][j];
 
-                // Only a comma after the first character causes quoting. For example, a,b is
-                // written as "a,b", while a text starting with a comma is written bare.
-                if (text.IndexOf(",") > 0)
+                // A text with a comma anywhere is quoted. For example, a,b is written as "a,b".
+                if (text.IndexOf(",") >= 0)
                 {
                     sb += "\"";
                     sb += text;

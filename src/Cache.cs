@@ -66,7 +66,7 @@ public class Cache : MonoBehaviour
     public Sprite GetSprite(string path)
     {
         // The size depends on the path: 1290×762 when it contains "packages", otherwise 483×356.
-        // The sprite rect always uses these numbers, whatever size the loaded image has.
+        // The sprite rect uses these numbers, cut down to the loaded image where it is smaller.
         int width = 1290;
         int height = 762;
         
@@ -100,7 +100,7 @@ public class Cache : MonoBehaviour
                 return null;
             }
             texture.LoadImage(bytes);
-            sprite = Sprite.Create(texture, new Rect(0, 0, width, height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0, 0, Mathf.Min(width, texture.width), Mathf.Min(height, texture.height)), Vector2.zero);
         }
         else
         {
@@ -110,7 +110,7 @@ public class Cache : MonoBehaviour
             while (!www.isDone)
             {
             }
-            sprite = Sprite.Create(www.texture, new Rect(0, 0, width, height), Vector2.zero);
+            sprite = Sprite.Create(www.texture, new Rect(0, 0, Mathf.Min(width, www.texture.width), Mathf.Min(height, www.texture.height)), Vector2.zero);
             www.Dispose();
         }
         return sprite;
@@ -154,7 +154,8 @@ public class Cache : MonoBehaviour
         for (int i = abs.Count - 1; i >= 0; i--)
         {
             AssetBundleItem item = abs[i];
-            item.ab.Unload(false);
+            if (item.ab)
+                item.ab.Unload(false);
         }
         abs.Clear();
     }
@@ -187,7 +188,8 @@ public class Cache : MonoBehaviour
                 {
                     continue;
                 }
-                item.ab.Unload(false);
+                if (item.ab)
+                    item.ab.Unload(false);
                 abs.RemoveAt(i);
             }
         }

@@ -38,6 +38,7 @@ public class GameTimer : MonoBehaviour
         Vector2 size = progress.GetComponent<RectTransform>().sizeDelta;
 
         size.x = Screen.height / screenWH;
+        progress.GetComponent<RectTransform>().sizeDelta = size;
     }
 
     bool blink = false;

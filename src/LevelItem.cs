@@ -47,6 +47,7 @@ public class LevelItem : InfinityBaseItem
             if (index >= pkg.levels.Count)
             {
                 newLevelFlag.transform.parent.gameObject.SetActive(false);
+                thumbReady[top ? 0 : 1] = true;
                 return;
             }
             else
@@ -74,6 +75,7 @@ public class LevelItem : InfinityBaseItem
                         stars[i].sprite = Resources.Load<Sprite>("Image/choosescene_star_empty@3x");
                     }
                 }
+                stars[0].transform.parent.gameObject.SetActive(true);
                 image.material = null;
             }
             else
@@ -125,7 +127,7 @@ public class LevelItem : InfinityBaseItem
             if (RectTransformUtility.ScreenPointToLocalPointInRectangle(trans.GetComponent<RectTransform>(),
                 position, Camera.main, out hitPoint))
             {
-                if (trans.GetComponent<RectTransform>().rect.Contains(hitPoint))
+                if (trans.gameObject.activeSelf && trans.GetComponent<RectTransform>().rect.Contains(hitPoint))
                 {
                     int selectIndex = Index * 2;
                     if (trans.gameObject.name == "Bottom")

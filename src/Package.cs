@@ -83,7 +83,7 @@ public class Package
     {
         if (lastname != null)
         {
-            downloading--;
+            if (downloading > 0) downloading--;
             foreach (Level lv in this.levels)
             {
                 if (lv.name == lastname)
@@ -111,7 +111,7 @@ public class Package
                     downloading++;
                     lv.IsDownloading = true;
                     DownloadManager.Instance.DownloadLevel(lv.name, this.CheckReady);
-                    if (downloading > 4) break;
+                    if (downloading >= 4) break;
                 }
             }
         }

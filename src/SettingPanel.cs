@@ -28,7 +28,7 @@ public class SettingPanel : MonoBehaviour
             isSoundOn = true;
             // 66 is the span between the local x positions -33 and 33 that Toggle tweens between,
             // so this places the knob at the on end.
-            toggle.transform.position += new Vector3(66f, 0f, 0f);
+            toggle.transform.localPosition += new Vector3(66f, 0f, 0f);
             toggleBG.sprite = Resources.Load<Sprite>("Image/sound_slider_bg_on@3x");
         }
         else

@@ -39,6 +39,7 @@ public class ThemeItem : MonoBehaviour
         }
         else
         {
+            packageReady = false;
             themeBG.sprite = Resources.Load<Sprite>("Image/choosetheme_pic_loading@3x");
         }
 

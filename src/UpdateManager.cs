@@ -34,9 +34,11 @@ public class UpdateManager : MonoBehaviour
 
 	bool updating = true;
 	int tryCount = 1;
+	IEnumerator refresh;
 	private void Start()
 	{
-		StartCoroutine(ForceRefresh());
+		refresh = ForceRefresh();
+		StartCoroutine(refresh);
         Native.Instance.CrashLog("StartCoroutine ForceRefresh");
 	}
 
@@ -48,6 +50,8 @@ public class UpdateManager : MonoBehaviour
 
 			if (!updating && System.DateTime.Now.Hour == 12)
 			{
+				state = State.None;
+				tryCount = 1;
 				updating = true;
                 break;
 			}
@@ -84,7 +88,7 @@ public class UpdateManager : MonoBehaviour
 					{
 						Debug.Log("需要强制更新");
 						updating = false;
-						StopCoroutine(ForceRefresh());
+						StopCoroutine(refresh);
 					}
 					else
 					{
@@ -147,6 +151,10 @@ public class UpdateManager : MonoBehaviour
                 Debug.Log("File downloaded: " + filename);
                 jsonCount++;
             }
+            else
+            {
+                updating = false;
+            }
             downloading = false;
         });
     }
@@ -162,7 +170,7 @@ public class UpdateManager : MonoBehaviour
 	private void OnDestroy()
 	{
 		updating = false;
-		StopCoroutine(ForceRefresh());
+		StopCoroutine(refresh);
 	}
 
 	public string GetMyStorageBucket()

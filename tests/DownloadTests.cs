@@ -87,7 +87,7 @@ public class DownloadTests : GameTest
         for (int i = 1; i <= 8; i++)
             package.levels.Add(new Level { name = "Level " + i, words_data = "a|b" });
         package.CheckReady(null);
-        Assert.InRange(package.levels.Count(l => l.IsDownloading), 1, 5);
+        Assert.InRange(package.levels.Count(l => l.IsDownloading), 1, 4);
         RunUntil(() => package.levels.All(l => l.thumb_ready));
     }
 }

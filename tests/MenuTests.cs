@@ -38,7 +38,16 @@ public class MenuTests : GameTest
         Messenger.DispatchEvent("PackageRender");
         Assert.Equal("9 / 15", kitchen.starCountText.text);
 
+        // The pager reuses a card that showed Kitchen for Garden, whose cover comes in later.
+        ThemeItem reused = panel.themePage.content.GetChild(4).GetComponent<ThemeItem>();
+        reused.Render(1);
+        Assert.Equal("choosetheme_pic_loading@3x", reused.themeBG.sprite.name);
+        Blank("packages/garden.jpg");
         Packages.Instance.data[1].thumb_ready = true;
+        Messenger.DispatchEvent("PackageReady");
+        Frames(1);
+        Assert.NotEqual("choosetheme_pic_loading@3x", reused.themeBG.sprite.name);
+
         garden.OnClickPackage();
         Assert.NotNull(Find<SubscribePanel>("/Canvas/SubscribePanel"));
         Assert.Contains("subscription_popup trigger=Garden", Events);
@@ -98,14 +107,21 @@ public class MenuTests : GameTest
         Levels.Instance.data[1].thumb_ready = Levels.Instance.data[2].thumb_ready = true;
         Messenger.DispatchEvent("ThumbReady");
         Frames(1);
+        Assert.Equal(0, Logged("ArgumentOutOfRangeException"));
         Assert.Equal("UIGrayScale", items[0].images[1].material.name);
         Assert.NotEqual("choosescene_pic_msk2@3x", items[0].images[1].sprite.name);
         Assert.NotEqual("choosescene_pic_msk2@3x", items[1].images[0].sprite.name);
         Assert.False(items[0].stars2[0].transform.parent.gameObject.activeSelf);
 
         TapLevel(panel, 1);
+        TapLevel(panel, 3);
         Frames(2);
         Assert.Null(Find<AdsLoading>("/Canvas/AdsLoading"));
+
+        // The scroll view reuses the first item once Level 2 is unlocked: its stars come back.
+        Packages.Instance.Current.unlockLevel = 1;
+        items[0].Reload(panel.scrollView, 0);
+        Assert.True(items[0].stars2[0].transform.parent.gameObject.activeSelf);
         TapLevel(panel, 0);
         PressPlay();
         Assert.False(panel);
@@ -152,6 +168,9 @@ public class MenuTests : GameTest
     [Fact]
     public void J12_SettingsSwitchSoundContactRateAndReset()
     {
+        // A pad, where the settings screen is scaled up.
+        Screen.width = 2048;
+        Screen.height = 1536;
         Ship<Levels>("level.json", l => l.data[0].star_count = 4);
         Boot();
         ThemePanel themes = Open<ThemePanel>("ThemePanel");

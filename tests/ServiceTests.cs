@@ -77,7 +77,16 @@ public class ServiceTests : GameTest
         Assert.Equal(2, reses.Count);
         cache.UnloadLevel("garden");
         Assert.Single(reses);
-        Assert.Null(cache.GetSprite(Path.Combine(persistent, "levels", "none"), "x"));
+
+        // A bundle that failed to open is kept as null, and unloading passes over it.
+        string none = Path.Combine(persistent, "levels", "none");
+        Assert.Null(cache.GetSprite(none, "x"));
+        cache.UnloadLevel("kitchen");
+        Assert.Single(reses);
+        Assert.Null(cache.GetSprite(none, "x"));
+        cache.UnloadPackageAndLevel();
+        Assert.Empty(reses);
+        Assert.Empty((System.Collections.IList)typeof(Cache).GetField("abs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache));
     }
 
     [Fact]

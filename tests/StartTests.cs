@@ -134,6 +134,18 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void AFailedDownloadEndsTheUpdate()
+    {
+        string folder = Storage(2, 1, 2);
+        File.Delete(Path.Combine(folder, "hidd", "data", "BIGB5001", "level.json"));
+        MakeScene(Serve(folder));
+        RunUntil(() => Logged("BIGB5001%2Flevel.json") == 1);
+        Frames(1);
+        Assert.False((bool)typeof(UpdateManager).GetField("updating", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UpdateManager.Instance));
+        Assert.Equal(1, App.Instance.version);
+    }
+
+    [Fact]
     public void DataOfAnotherVersionIsTriedThreeTimes()
     {
         MakeScene(Serve(Storage(2, 1, 1)));

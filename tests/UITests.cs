@@ -74,6 +74,18 @@ public class UITests : GameTest
         Assert.Equal(6, page.currentPage);
         Assert.Equal("on", marks[6].sprite.name);
         Assert.Equal(-2000f, page.content.anchoredPosition.x);
+
+        // A layout rebuild with autoInit keeps the page count.
+        page.autoInit = true;
+        page.Rebuild(CanvasUpdate.PostLayout);
+        Assert.Equal(new[] { "4", "5", "6", "0", "1" }, Slots(page));
+
+        // A move without animation recentres at once, so the next move still has a slot.
+        page.GotoPage(4, false);
+        Assert.Equal(-2000f, page.content.anchoredPosition.x);
+        page.NextPage();
+        StandIn.Run(1.5f);
+        Assert.Equal(0, page.currentPage);
     }
 
     [Theory]

@@ -62,7 +62,7 @@ namespace UnityEngine.UI
                 // The blend fraction is the vertex's relative height; for example, with minY -50
                 // and maxY 50, a vertex at y 25 gets t = 0.75, which is three quarters of the way
                 // to topColor.
-                vert.color = Color32.Lerp(bottomColor, topColor, (vert.position.y - minY)/height);
+                vert.color = Color32.Lerp(bottomColor, topColor, height > 0 ? (vert.position.y - minY)/height : 0f);
                 vh.SetUIVertex(vert, i);
             }
         }

@@ -2,7 +2,7 @@
  * Turns a ScrollRect into an endless pager built on five recycled child slots of content. Slot 2
  * is the resting position, and m_currentPage is the logical page, which wraps modulo totalPage. A
  * finished drag moves one slot either way, and GotoPage sets the target and starts the settle
- * animation in LateUpdate. When a horizontal move ends, Render snaps content back to slot 2 and
+ * animation in LateUpdate. When a move ends, Render snaps content back to slot 2 and
  * sends each slot its logical page through onPageViewRender. This keeps the paging endless with
  * only five slots. A new drag during the animation calls RenderBreakOff, which jumps straight to
  * the recentred state first.
@@ -77,7 +77,7 @@ namespace UnityEngine.UI
 
 		/// <summary>
 		/// This runs only in the PostLayout pass, so while playing with autoInit set, Init is
-		/// called again on every post-layout rebuild.
+		/// called again with the same page count on every post-layout rebuild.
 		/// </summary>
 		public override void Rebuild(CanvasUpdate executing)
 		{
@@ -87,7 +87,7 @@ namespace UnityEngine.UI
 			base.Rebuild(executing);
 
 			if (Application.isPlaying && autoInit) {
-				Init ();
+				Init (totalPage);
 			}
 		}
 
@@ -479,12 +479,13 @@ namespace UnityEngine.UI
 
 
                 // Without animation, content snaps to the target after onPageChange and the
-                // indicator have already been told. The slots are not re-rendered here.
+                // indicator have already been told, and Render recentres the slots at once.
                 if (!anim)
                 {
                     _enableUpdate = false;
 
 					SetContentAnchoredPosition (m_end);
+                    Render();
                 }
             }
         }

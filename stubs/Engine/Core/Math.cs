@@ -123,6 +123,7 @@ namespace UnityEngine
         public static float Abs(float f) => Math.Abs(f);
         public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
+        public static int Min(int a, int b) => Math.Min(a, b);
     }
 
     // Seeded, so a run of the stand-in is repeatable; StandIn.Reset puts the seed back.
