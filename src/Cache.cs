@@ -110,7 +110,8 @@ public class Cache : MonoBehaviour
             while (!www.isDone)
             {
             }
-            sprite = Sprite.Create(www.texture, new Rect(0, 0, Mathf.Min(width, www.texture.width), Mathf.Min(height, www.texture.height)), Vector2.zero);
+            Texture2D texture = www.texture;
+            sprite = Sprite.Create(texture, new Rect(0, 0, Mathf.Min(width, texture.width), Mathf.Min(height, texture.height)), Vector2.zero);
             www.Dispose();
         }
         return sprite;
