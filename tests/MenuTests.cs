@@ -42,6 +42,8 @@ public class MenuTests : GameTest
         ThemeItem reused = panel.themePage.content.GetChild(4).GetComponent<ThemeItem>();
         reused.Render(1);
         Assert.Equal("choosetheme_pic_loading@3x", reused.themeBG.sprite.name);
+        // The start's own Garden downloads fail first, since a failed download deletes its file.
+        RunUntil(() => Logged("hidd%2Fpackages%2Fgarden") == 2);
         Blank("packages/garden.jpg");
         Packages.Instance.data[1].thumb_ready = true;
         Messenger.DispatchEvent("PackageReady");
