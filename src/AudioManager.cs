@@ -98,10 +98,10 @@ public class AudioManager:MonoBehaviour
         soundSource.clip = null;
         for(int i =  0 ; i < fixedSound.Length; i++)
         {
-            var temp = fixedSound[i];
-            if(temp.name == name)
+            var clip = fixedSound[i];
+            if(clip.name == name)
             {
-                soundSource.clip = temp;
+                soundSource.clip = clip;
                 soundSource.volume = soundVolume;
                 break;
             }
@@ -142,15 +142,15 @@ public class AudioManager:MonoBehaviour
     }
     public void PlayMainMusic(bool atStart = false)
     {
-        foreach (var fixedSound in fixedSound) 
+        foreach (var clip in fixedSound) 
         {
-            if (fixedSound.name == "menu")
+            if (clip.name == "menu")
             {
                 if (!atStart)
-                    StartTransitionMusic (fixedSound, true);
+                    StartTransitionMusic (clip, true);
                 else 
                 {
-                    musicSource.clip = fixedSound;
+                    musicSource.clip = clip;
                     musicSource.loop = true;
                     musicSource.Play ();
                 }

@@ -68,19 +68,19 @@ public class CSVParse
                 List<string> tmpArray = new List<string>();
                 string[] texts = CSVParse.getArrayWithText(lines[i].Trim());
 
-                // The flag turns true once any cell has text, and only such rows are kept. For
-                // example, ",," gives three empty cells and is skipped.
-                bool isAllEmpty = false;
+                // Only rows where some cell has text are kept. For example, ",," gives three empty
+                // cells and is skipped.
+                bool hasText = false;
                 for (int j = 0; j < texts.Length; j++)
                 {
                     string tmp = texts[j];
                     if (tmp != string.Empty)
                     {
-                        isAllEmpty = true;
+                        hasText = true;
                     }
                 }
 
-                if (!isAllEmpty)
+                if (!hasText)
                     continue;
 
                 for (int j = 0; j < texts.Length; j++)

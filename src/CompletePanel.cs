@@ -51,7 +51,7 @@ public partial class CompletePanel : MonoBehaviour
 
         particle = GameManager.Instance.DynamicLoadSprite("Particle", null);
 
-        int runningTime = (int)GameTimer.Instance.RunnigTime;
+        int runningTime = (int)GameTimer.Instance.RunningTime;
         var args = new string[] { "scene_id", "theme_name", "complete_time", "stars" };
         var vals = new string[] { level.name, package.display_name };
         var nums = new int[] { runningTime, starCount };

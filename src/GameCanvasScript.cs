@@ -27,10 +27,10 @@ public class GameCanvasScript : MonoBehaviour
         	DialogManager.Instance.Show("No Internet", "Please check your internet connection.", null);
     }
 
-    void OnApplicationPause(bool flag)
+    void OnApplicationPause(bool pauseStatus)
     {
-        Native.Instance.CrashLog("OnApplicationPause:" + flag);
-		if(flag)
+        Native.Instance.CrashLog("OnApplicationPause:" + pauseStatus);
+		if(pauseStatus)
 		{
 			return;
 		}

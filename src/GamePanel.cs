@@ -42,7 +42,7 @@ public class GamePanel : MonoBehaviour, IPointerClickHandler {
 	private IEnumerator StartDelay() {
 		yield return null;
 		Input.multiTouchEnabled = true;
-		Messenger.AddListener("DestoryGamePanel", DestroyGamePanel);
+		Messenger.AddListener("DestroyGamePanel", DestroyGamePanel);
 		Native.Instance.EnableIdle(true);
 	}
 	
@@ -52,7 +52,7 @@ public class GamePanel : MonoBehaviour, IPointerClickHandler {
 	
 	void OnDestroy() {
 		Input.multiTouchEnabled = false;
-		Messenger.RemoveListener("DestoryGamePanel", DestroyGamePanel);
+		Messenger.RemoveListener("DestroyGamePanel", DestroyGamePanel);
 		Native.Instance.EnableIdle(false);
 	}
 	
@@ -83,8 +83,8 @@ public class GamePanel : MonoBehaviour, IPointerClickHandler {
 			AudioManager.Instance.PlaySound("hint");
 			
 			string[] keys = {"scene_id", "theme_name", "hint_word"};
-			string[] ids = {Levels.Instance.Current.name , Packages.Instance.Current.display_name, hint_word};
-			GameManager.Instance.SendEvent("scene_hint", keys, ids);
+			string[] values = {Levels.Instance.Current.name , Packages.Instance.Current.display_name, hint_word};
+			GameManager.Instance.SendEvent("scene_hint", keys, values);
 		}
 	}
 	

@@ -9,11 +9,11 @@ public class GameTimer : MonoBehaviour
 {
     public static GameTimer Instance = null;
 
-    float _runnigTime = 0f;
-    public float RunnigTime
+    float _runningTime = 0f;
+    public float RunningTime
     {
-        get { return _runnigTime; }
-        set { _runnigTime = value; }
+        get { return _runningTime; }
+        set { _runningTime = value; }
     }
 
     bool _isRunningTimer = false;
@@ -29,9 +29,9 @@ public class GameTimer : MonoBehaviour
 
     void Start()
     {
-        CanvasScaler ss = GameManager.Instance.canvas.GetComponent<CanvasScaler>();
+        CanvasScaler canvasScaler = GameManager.Instance.canvas.GetComponent<CanvasScaler>();
 
-        float screenWH = (ss.matchWidthOrHeight == 1 ? Screen.height / ss.referenceResolution.y : Screen.width / ss.referenceResolution.x);
+        float screenWH = (canvasScaler.matchWidthOrHeight == 1 ? Screen.height / canvasScaler.referenceResolution.y : Screen.width / canvasScaler.referenceResolution.x);
 
         RectTransform rb = GameLevel.Instance.gameObject.GetComponent<RectTransform>();
 
@@ -48,18 +48,18 @@ public class GameTimer : MonoBehaviour
         if (GameManager.Instance.Pause) return;
         if(_isRunningTimer == false) return;
 
-        _runnigTime += Time.deltaTime;
+        _runningTime += Time.deltaTime;
 
-        if(_runnigTime > 240f)
+        if(_runningTime > 240f)
         {
             progressbar.fillAmount = 0f;
         }
         else
         {
-            progressbar.fillAmount = 1f-_runnigTime*(1f/240f);
+            progressbar.fillAmount = 1f-_runningTime*(1f/240f);
         }
 
-        int seconds = (int)_runnigTime;
+        int seconds = (int)_runningTime;
         int min = seconds / 60;
         int sec = seconds - (60 * min);
 
@@ -75,12 +75,12 @@ public class GameTimer : MonoBehaviour
 
     public void StartTimer()
     {
-        Invoke("Runnnig", 1f);
-        Native.Instance.CrashLog("Runnnig");
+        Invoke("StartRunning", 1f);
+        Native.Instance.CrashLog("StartRunning");
         
     }
 
-    public void Runnnig()
+    public void StartRunning()
     {
         _isRunningTimer = true;
     }
@@ -92,12 +92,12 @@ public class GameTimer : MonoBehaviour
 
     public void SetRunningTime(float pValue)
     {
-        _runnigTime = (int)pValue;
+        _runningTime = (int)pValue;
     }
 
     public string GetTimeText()
     {
-        float pValue = _runnigTime;
+        float pValue = _runningTime;
         int h = (int)(pValue / 3600);
         int m = (int)(pValue / 60) % 60;
         int s = (int)pValue % 60;
@@ -136,26 +136,26 @@ public class GameTimer : MonoBehaviour
 
     public int GetStarCount()
     {
-        if (_runnigTime <= 60f)//60
+        if (_runningTime <= 60f)//60
         {
             return 5;
         }
-        else if (_runnigTime <= 100f)//100
+        else if (_runningTime <= 100f)//100
         {
             return 4;
         }
 
-        else if (_runnigTime <= 140f)//140
+        else if (_runningTime <= 140f)//140
         {
             return 3;
         }
 
-        else if (_runnigTime <= 180f)//180
+        else if (_runningTime <= 180f)//180
         {
             return 2;
         }
 
-        else if (_runnigTime <= 210f)//210
+        else if (_runningTime <= 210f)//210
         {
             return 1;
         }
@@ -168,6 +168,6 @@ public class GameTimer : MonoBehaviour
 
     public void TapError()
     {
-        _runnigTime += 10f;
+        _runningTime += 10f;
     }
 }

@@ -9,7 +9,7 @@ public class HintInterval : MonoBehaviour
     bool start = false;
     GameObject button;
 
-    public void StartTimming(GameObject button)
+    public void StartTiming(GameObject button)
     {
         this.button = button;
         acc = 0f;

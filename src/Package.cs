@@ -219,7 +219,7 @@ public class Packages
 
     public void PackUpLevels()
     {
-        bool packagNew = false;
+        bool packageNew = false;
         foreach (Package lvp in data)
         {
             lvp.levels.Clear();
@@ -231,14 +231,14 @@ public class Packages
                     if (lvp.isNew && lv.isNew)
                     {
                         lv.isNew = false;
-                        packagNew = true;
+                        packageNew = true;
                     }
                     lvp.levels.Add(lv);
                 }
             }
         }
 
-        if (packagNew)
+        if (packageNew)
         {
             Levels.Instance.Save();
         }

@@ -29,10 +29,10 @@ public class PausePanel : MonoBehaviour
         {
             // Subscribers see no ad, so both buttons keep their y and z and move to x = 0 to
             // centre.
-            Vector3 scale = resume.localPosition;
-            resume.localPosition = new Vector3(0, scale.y, scale.z);
-            scale = quit.localPosition;
-            quit.localPosition = new Vector3(0, scale.y, scale.z);
+            Vector3 position = resume.localPosition;
+            resume.localPosition = new Vector3(0, position.y, position.z);
+            position = quit.localPosition;
+            quit.localPosition = new Vector3(0, position.y, position.z);
         }
 
         GameManager.Instance.Pause = true;
@@ -50,7 +50,7 @@ public class PausePanel : MonoBehaviour
         AudioManager.Instance.PlaySound();
         Destroy(gameObject);
 
-        Messenger.DispatchEvent("DestoryGamePanel");
+        Messenger.DispatchEvent("DestroyGamePanel");
         GameManager.Instance.DynamicLoadObject("LevelPanel");
         PopupManager.Instance.ShowRateUs("quit");
 

@@ -49,10 +49,10 @@ public class ThemePanel : MonoBehaviour
             float scale = Constants.designWidth / 2001f;
             titleBG.transform.localScale = new Vector3(scale, scale, 1);
 
-            Vector3 oldTitlePosition = setting.localPosition;
+            Vector3 oldSettingPosition = setting.localPosition;
             // Moves x by half the width difference and then left by 26.5 scaled units, and moves y
             // down by 30 scaled units, so the button follows the rescaled bar.
-            setting.localPosition = new Vector3(oldTitlePosition.x + (Constants.designWidth - 2001f) / 2 - (Constants.designWidth / 2001f) * 26.5f, oldTitlePosition.y - (Constants.designWidth / 2001f) * 30f, oldTitlePosition.z);
+            setting.localPosition = new Vector3(oldSettingPosition.x + (Constants.designWidth - 2001f) / 2 - (Constants.designWidth / 2001f) * 26.5f, oldSettingPosition.y - (Constants.designWidth / 2001f) * 30f, oldSettingPosition.z);
         }
 
         GameManager.Instance.LoadSnowEffect();

@@ -56,12 +56,12 @@ public class PlayTests : GameTest
         Assert.Equal(14, Words.childCount);
         Assert.Equal(108f, Words.GetChild(0).localPosition.x, 2);
 
-        float running = GameTimer.Instance.RunnigTime;
+        float running = GameTimer.Instance.RunningTime;
         for (int i = 0; i < 3; i++)
             Tap(new Vector2(-5000, -5000));
         Assert.NotNull(GameObject.Find("TapWrong"));
         Assert.NotNull(GameObject.Find("ErrorTips"));
-        Assert.Equal(running + 10f, GameTimer.Instance.RunnigTime, 1);
+        Assert.Equal(running + 10f, GameTimer.Instance.RunningTime, 1);
 
         float scale = level.transform.localScale.x;
         Input.touches = new[] { new Touch { position = new Vector2(900, 500), phase = TouchPhase.Began }, new Touch { position = new Vector2(1100, 500), phase = TouchPhase.Began } };

@@ -43,7 +43,7 @@ public class StartTests : GameTest
         string screen = iPhoneX ? "/Canvas/GamePanelX" : "/Canvas/GamePanel";
         Assert.Equal(15, GameObject.Find(screen + "/GUI/ScrollView/Grid/Words").transform.childCount);
         StandIn.Run(2f);
-        Assert.InRange(GameTimer.Instance.RunnigTime, 0.5f, 1.5f);
+        Assert.InRange(GameTimer.Instance.RunningTime, 0.5f, 1.5f);
     }
 
     [Fact]

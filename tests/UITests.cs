@@ -179,7 +179,7 @@ public class UITests : GameTest
         interval.progress = Prefabs.Add<Image>(go, "Progress");
         Image bar = Prefabs.Add<Image>(go, "Bar");
         bar.gameObject.AddComponent<ProgressBar>();
-        interval.StartTimming(go);
+        interval.StartTiming(go);
         StandIn.Run(1.5f);
         Assert.Equal(0.5f, bar.fillAmount, 1);
         StandIn.Run(28.5f);

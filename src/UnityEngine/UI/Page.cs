@@ -169,9 +169,9 @@ namespace UnityEngine.UI
         /// Losing focus ends any drag in progress using the last drag event, so the pager still
         /// settles on a page.
         /// </summary>
-        private void OnApplicationFocus(bool flag)
+        private void OnApplicationFocus(bool hasFocus)
         {
-            if (!flag)
+            if (!hasFocus)
             {
                 m_isIn = false;
                 if (m_dragEventData!=null)
