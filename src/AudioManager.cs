@@ -122,8 +122,7 @@ public class AudioManager:MonoBehaviour
     }
     public float GetMusicVolume ()
     {
-        float value = PlayerPrefs.GetFloat ("MusicVolume", 1.0f);
-        return value;
+        return PlayerPrefs.GetFloat ("MusicVolume", 1.0f);
     }
     public void SetSoundVolume(float pSoundVolume)
     {

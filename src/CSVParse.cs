@@ -26,13 +26,9 @@ public class CSVParse
             string text = www.text;
             // Trimming each line removes the '\r' of CRLF files. A trailing newline leaves an
             // empty last line, which ReadCSV keeps as a row with one empty cell.
-            string[] lines = text.Split("\n"[0]);
+            string[] lines = text.Split('\n');
             if (lines.Length >= 1)
             {
-                int RowLen = lines.Length;
-                string[] s = CSVParse.getArrayWithText(lines[0].Trim());
-                int ColLen = s.Length;
-
                 for (int i = 0; i < lines.Length; i++)
                 {
                     List<string> tmpArray = new List<string>();
@@ -55,14 +51,9 @@ public class CSVParse
     {
         List<List<string>> datas = new List<List<string>>();
 
-        string text = pText;
-        string[] lines = text.Split("\n"[0]);
+        string[] lines = pText.Split('\n');
         if (lines.Length >= 1)
         {
-            int RowLen = lines.Length;
-            string[] s = CSVParse.getArrayWithText(lines[0].Trim());
-            int ColLen = s.Length;
-
             for (int i = 0; i < lines.Length; i++)
             {
                 List<string> tmpArray = new List<string>();
@@ -73,8 +64,7 @@ public class CSVParse
                 bool hasText = false;
                 for (int j = 0; j < texts.Length; j++)
                 {
-                    string tmp = texts[j];
-                    if (tmp != string.Empty)
+                    if (texts[j] != string.Empty)
                     {
                         hasText = true;
                     }
@@ -104,8 +94,7 @@ public class CSVParse
         int r = pData.Count;
         // The column count comes from the first row and every row is written with that many cells.
         // An empty pData throws here, and a shorter row throws at pData[i][j].
-        string[] s = pData[0].ToArray();
-        int c = s.Length;
+        int c = pData[0].Count;
 
         //Make csv string
         string sb = string.Empty;
@@ -151,7 +140,7 @@ public class CSVParse
     /// </summary>
     public static string[] getArrayWithText(string pText)
     {
-        string[] texts = pText.Split(","[0]);
+        string[] texts = pText.Split(',');
         string saveStr = string.Empty;
         List<string> datas = new List<string>();
         for (int i = 0; i < texts.Length; i++)

@@ -6,7 +6,7 @@ public class FirebasePanel : MonoBehaviour
 {
     void Start()
     {
-        InfinityScrollView infinity = GetComponent<OneP.InfinityScrollView.InfinityScrollView>();
+        InfinityScrollView infinity = GetComponent<InfinityScrollView>();
         infinity.Setup(GameManager.Instance.events.Count);
     }
 

@@ -104,7 +104,7 @@ public partial class GameLevel : MonoBehaviour {
 			}
 
 			if(GameManager.Instance.IsIPhoneX) {
-				if(child.transform.localPosition.x < -900) {
+				if(child.localPosition.x < -900) {
 					continue;
 				}
 			}
@@ -127,7 +127,7 @@ public partial class GameLevel : MonoBehaviour {
 			}
 
 			if(GameManager.Instance.IsIPhoneX) {
-				if(child.transform.localPosition.x < -900) {
+				if(child.localPosition.x < -900) {
 					continue;
 				}
 			}
@@ -465,15 +465,11 @@ public partial class GameLevel : MonoBehaviour {
 	
 	private void ShowHintAnimation() {
 		Sequence mySequence = DOTween.Sequence();
-		Tweener myTweener = hintButton.DOScale(1.15f, 0.25f);
-		mySequence.Append(myTweener);
-		myTweener = hintButton.DOScale(1.0f, 0.25f);
-		mySequence.Append(myTweener);
+		mySequence.Append(hintButton.DOScale(1.15f, 0.25f));
+		mySequence.Append(hintButton.DOScale(1.0f, 0.25f));
 		
-		myTweener = hintButton.DOScale(1.15f, 0.25f);
-		mySequence.Append(myTweener);
-		myTweener = hintButton.DOScale(1.0f, 0.25f);
-		mySequence.Append(myTweener);
+		mySequence.Append(hintButton.DOScale(1.15f, 0.25f));
+		mySequence.Append(hintButton.DOScale(1.0f, 0.25f));
 		
 		mySequence.Play();
 	}

@@ -20,8 +20,8 @@ public class GameManager
     {
         IsIPhoneX = Native.Instance.CheckIPhoneX();
         canvas = GameObject.Find("/Canvas");
-        CanvasScaler canvasScaler = (CanvasScaler)canvas.GetComponent(typeof(CanvasScaler));
-        float ratio = (float)Screen.width / (float)Screen.height;
+        CanvasScaler canvasScaler = canvas.GetComponent<CanvasScaler>();
+        float ratio = (float)Screen.width / Screen.height;
         if (ratio < 1.5f)
         {
             isPhone = false;
@@ -107,7 +107,7 @@ public class GameManager
             pathToLoad = "Prefab/" + name;
             go = Resources.Load<GameObject>(pathToLoad);
         }
-		GameObject instantiatedGO = (GameObject)MonoBehaviour.Instantiate(go);
+		GameObject instantiatedGO = MonoBehaviour.Instantiate(go);
 		instantiatedGO.name = name;
 		instantiatedGO.GetComponent<RectTransform>().SetParent(pParentTransform);
         if (instantiatedGO.GetComponent<Image>() != null)
@@ -131,7 +131,7 @@ public class GameManager
             pathToLoad = "Prefab/" + name;
             go = Resources.Load<GameObject>(pathToLoad);
         }
-        GameObject instantiatedGO = (GameObject)MonoBehaviour.Instantiate(go);
+        GameObject instantiatedGO = MonoBehaviour.Instantiate(go);
         instantiatedGO.name = name;
         instantiatedGO.transform.SetParent(pParentTransform);
 		if (instantiatedGO.GetComponent<Image>() != null)
@@ -154,7 +154,7 @@ public class GameManager
             pathToLoad = "Prefab/" + name;
             go = Resources.Load<GameObject>(pathToLoad);
         }
-        GameObject instantiatedGO = (GameObject)MonoBehaviour.Instantiate(go);
+        GameObject instantiatedGO = MonoBehaviour.Instantiate(go);
         instantiatedGO.name = name;
         instantiatedGO.transform.SetParent(canvas.transform);
         int y = 581;
@@ -232,7 +232,7 @@ public class GameManager
             ratio = 0.9770508f;
             if (IsIPhoneX)
                 ratio = Constants.designWidth / Constants.levelWidth;
-            else if (Screen.width / 2001.0f < Screen.height / 1125.0f && (float)Screen.width / (float)Screen.height < 1.65f)
+            else if (Screen.width / 2001.0f < Screen.height / 1125.0f && (float)Screen.width / Screen.height < 1.65f)
                 ratio = 0.7324219f;
         }  
         ratio *= 1.1f;
@@ -280,7 +280,7 @@ public class GameManager
                 ratio = 0.9770508f;
                 if (IsIPhoneX)
                     ratio = Constants.designWidth / Constants.levelWidth;
-                else if (Screen.width / 2001.0f < Screen.height / 1125.0f && (float)Screen.width / (float)Screen.height < 1.65f)
+                else if (Screen.width / 2001.0f < Screen.height / 1125.0f && (float)Screen.width / Screen.height < 1.65f)
                     ratio = 0.7324219f;
             }
             ratio *= 1.1f;
@@ -296,7 +296,7 @@ public class GameManager
             pathToLoad = "Prefab/" + name;
             go = Resources.Load<GameObject>(pathToLoad);
         }
-        GameObject instantiatedGO = (GameObject)MonoBehaviour.Instantiate(go);
+        GameObject instantiatedGO = MonoBehaviour.Instantiate(go);
         instantiatedGO.name = name;
         instantiatedGO.transform.SetParent(pParentTransform);
         instantiatedGO.transform.localPosition = new Vector3(0, 0, 0);

@@ -25,7 +25,7 @@ public class GamePanel : MonoBehaviour, IPointerClickHandler {
 			gui.transform.localScale = new Vector3(1.026f, 1.026f, 1.0f);
 		} else if(Screen.width / 2001.0f < Screen.height / 1125.0f) {
 			float standardNumber = 2001.0f / 1125.0f;
-			float nowNumber = (float)Screen.width / (float)Screen.height;
+			float nowNumber = (float)Screen.width / Screen.height;
 			float adaptNumber = nowNumber / standardNumber;
 			gui.transform.localScale = new Vector3(gui.transform.localScale.x * adaptNumber, gui.transform.localScale.x * adaptNumber, 1.0f);
 		}

@@ -33,8 +33,6 @@ public class GameTimer : MonoBehaviour
 
         float screenWH = (canvasScaler.matchWidthOrHeight == 1 ? Screen.height / canvasScaler.referenceResolution.y : Screen.width / canvasScaler.referenceResolution.x);
 
-        RectTransform rb = GameLevel.Instance.gameObject.GetComponent<RectTransform>();
-
         Vector2 size = progress.GetComponent<RectTransform>().sizeDelta;
 
         size.x = Screen.height / screenWH;
@@ -97,10 +95,9 @@ public class GameTimer : MonoBehaviour
 
     public string GetTimeText()
     {
-        float pValue = _runningTime;
-        int h = (int)(pValue / 3600);
-        int m = (int)(pValue / 60) % 60;
-        int s = (int)pValue % 60;
+        int h = (int)(_runningTime / 3600);
+        int m = (int)(_runningTime / 60) % 60;
+        int s = (int)_runningTime % 60;
         string sValue_h = string.Empty;
         string sValue_m = string.Empty;
         string sValue_s = string.Empty;

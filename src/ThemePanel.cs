@@ -73,8 +73,7 @@ public class ThemePanel : MonoBehaviour
         if (!GameManager.Instance.hasNewsblast)
         {
             GameManager.Instance.hasNewsblast = true;
-            int first_launch = 1;
-            first_launch = PlayerPrefs.GetInt("first_launch", 1);  
+            int first_launch = PlayerPrefs.GetInt("first_launch", 1);
             if (first_launch != 1)
             {
                 Native.Instance.ShowNewsBlast();           
@@ -120,7 +119,7 @@ public class ThemePanel : MonoBehaviour
         // Calls with previous set to true render nothing.
         if (!previous)
         {
-            ti.GetComponent<ThemeItem>().Render(index);
+            ti.Render(index);
         }
     }
 

@@ -108,8 +108,7 @@ public class UpdateManager : MonoBehaviour
                     packages = Packages.LoadTemp();
                     levels = Levels.LoadTemp();
 
-                    int nVersion = app.version;
-                    if (packages.version == nVersion && levels.version == nVersion)
+                    if (packages.version == app.version && levels.version == app.version)
                     {
                         state = State.Finished;
                     }

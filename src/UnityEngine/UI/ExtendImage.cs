@@ -41,7 +41,7 @@ namespace UnityEngine.UI
 
         public override void SetNativeSize()
         {
-            if (overrideSprite != (Sprite)null)
+            if (overrideSprite != null)
             {
                 float x = overrideSprite.rect.width / pixelsPerUnit;
                 float y = overrideSprite.rect.height / pixelsPerUnit;

@@ -188,8 +188,6 @@ namespace UnityEngine.UI
 				return;
 			if (eventData.button != PointerEventData.InputButton.Left) return;
 
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-
             // The m_drag guard makes OnEndDrag act once, even when both OnPointerUp and the drag
             // end call it.
             if (!m_drag)
@@ -379,7 +377,7 @@ namespace UnityEngine.UI
         {
             // This snaps content to slot 2 and refills the four outer slots with the pages around
             // m_currentPage.
-            Vector2 pos = -((RectTransform)content.GetChild(2).transform).anchoredPosition;
+            Vector2 pos = -((RectTransform)content.GetChild(2)).anchoredPosition;
 
 			SetContentAnchoredPosition (pos);
             m_currentRealPage = 2;
@@ -455,8 +453,8 @@ namespace UnityEngine.UI
             m_drag = false;
             if (m_currentRealPage != pageIndex)
             {
-                m_end = -((RectTransform)content.GetChild(pageIndex).transform).anchoredPosition;
-                float sizeDeltaX = ((RectTransform)content.GetChild(pageIndex).transform).sizeDelta.x;
+                m_end = -((RectTransform)content.GetChild(pageIndex)).anchoredPosition;
+                float sizeDeltaX = ((RectTransform)content.GetChild(pageIndex)).sizeDelta.x;
                 // This stores the position one slot back toward the centre, which is where
                 // RenderBreakOff lands if a drag interrupts the move.
                 if (m_currentRealPage < pageIndex)
