@@ -117,24 +117,24 @@ public class AudioManager:MonoBehaviour
         musicVolume = pMusicVolume;
         if (state == State.Normal && !isPopuped)
             musicSource.volume = musicVolume;
-        PlayerPrefs.SetFloat ("MusicVolume", pMusicVolume);
+        PlayerPrefs.SetFloat (Constants.MusicVolume, pMusicVolume);
         PlayerPrefs.Save ();
     }
     public float GetMusicVolume ()
     {
-        return PlayerPrefs.GetFloat ("MusicVolume", 1.0f);
+        return PlayerPrefs.GetFloat (Constants.MusicVolume, 1.0f);
     }
     public void SetSoundVolume(float pSoundVolume)
     {
         soundVolume = pSoundVolume;
         soundSource.volume = soundVolume;
-        PlayerPrefs.SetFloat ("SoundVolume", soundSource.volume);
+        PlayerPrefs.SetFloat (Constants.SoundVolume, soundSource.volume);
         PlayerPrefs.Save();
 
     }
     public float GetSoundVolume ()
     {
-        soundSource.volume = PlayerPrefs.GetFloat ("SoundVolume", 1.0f);
+        soundSource.volume = PlayerPrefs.GetFloat (Constants.SoundVolume, 1.0f);
         this.soundVolume = soundSource.volume;
 
         return soundSource.volume;

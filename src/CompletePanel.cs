@@ -282,7 +282,7 @@ public partial class CompletePanel : MonoBehaviour
         {    
             Levels.Instance.Current.game_ready = false;
             Destroy(transform.parent.gameObject);
-            GameManager.Instance.DynamicLoadObject("LevelPanel");
+            GameManager.Instance.DynamicLoadObject(Constants.LevelPanel);
         }
     }
 
@@ -294,7 +294,7 @@ public partial class CompletePanel : MonoBehaviour
         AudioManager.Instance.PlaySound();
         Destroy(transform.parent.gameObject);
 
-        GameManager.Instance.DynamicLoadObject("ThemePanel");
+        GameManager.Instance.DynamicLoadObject(Constants.ThemePanel);
         AudioManager.Instance.PlayMainMusic(true);
 
         Application.targetFrameRate = 60;

@@ -198,7 +198,7 @@ public partial class GameLevel : MonoBehaviour {
 		panelScript.Disable();
 		yield return new WaitForSeconds(1.0f);
 		panelScript.Complete();	
-		GameManager.Instance.DynamicLoadObject("CompletePanel", panelScript.transform);
+		GameManager.Instance.DynamicLoadObject(Constants.CompletePanel, panelScript.transform);
 	}
 	
 	public void OnPointerClick(Transform content, PointerEventData eventData) {		
@@ -286,8 +286,8 @@ public partial class GameLevel : MonoBehaviour {
 		tTransform.pivot = pPivot;	  
 		tTransform.anchoredPosition =  new Vector2	  
 		(
-			tTransform.anchoredPosition.x + (pPivot.x - ttPivot.x) * 2048.0f * sc,
-			tTransform.anchoredPosition.y + (pPivot.y - ttPivot.y) * 1536.0f * sc
+			tTransform.anchoredPosition.x + (pPivot.x - ttPivot.x) * Constants.levelWidth * sc,
+			tTransform.anchoredPosition.y + (pPivot.y - ttPivot.y) * Constants.levelHeight * sc
 		);
 
 	}
@@ -328,8 +328,8 @@ public partial class GameLevel : MonoBehaviour {
 					Vector2 localPoint;
 					
 					if(RectTransformUtility.ScreenPointToLocalPointInRectangle(gameObject.GetComponent<RectTransform>(), centerPoint, canvas.worldCamera, out localPoint)) {
-						float width = 2048.0f * 2;
-						float height = 1536.0f * 2;
+						float width = Constants.levelWidth * 2;
+						float height = Constants.levelHeight * 2;
 						
 						float xx = (localPoint.x + width / 2) / width;
 						float yy = (localPoint.y + height /2) / height;

@@ -63,7 +63,7 @@ public class GamePanel : MonoBehaviour, IPointerClickHandler {
 	public void Pause() {
 		if(!GameManager.Instance.Pause) {
 			AudioManager.Instance.PlaySound();
-			GameManager.Instance.DynamicLoadObject("PausePanel");
+			GameManager.Instance.DynamicLoadObject(Constants.PausePanel);
 		}
 	}
 	

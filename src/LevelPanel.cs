@@ -70,13 +70,13 @@ public class LevelPanel : MonoBehaviour, IPointerClickHandler {
 		Destroy(gameObject);
 		Resources.UnloadUnusedAssets();
 		Packages.Instance.Current.StopDownloadLevel();
-		GameManager.Instance.DynamicLoadObject("ThemePanel");
+		GameManager.Instance.DynamicLoadObject(Constants.ThemePanel);
 		AudioManager.Instance.PlaySound();
 	}
 	
 	public void Setting() {
 		AudioManager.Instance.PlaySound();
-		GameManager.Instance.DynamicLoadObject("SettingPanel");
+		GameManager.Instance.DynamicLoadObject(Constants.SettingPanel);
 	}
 	
 	void OnDestroy() {

@@ -62,7 +62,7 @@ public class LoadingPanel : MonoBehaviour {
 	}
 	
 	void Start() {
-		GameManager.Instance.DynamicLoadSprite("AudioObject", null);
+		GameManager.Instance.DynamicLoadSprite(Constants.AudioObject, null);
 	}
 
 	void Update () {
@@ -83,7 +83,7 @@ public class LoadingPanel : MonoBehaviour {
 			currentProgressValue = maxProgressValue;
 		}
 		_loadingBar.fillAmount = currentProgressValue * 0.01f;
-		if(currentProgressValue >= 100 && Cache.Instance.IsFinish()) {
+		if(currentProgressValue >= maxProgressValue && Cache.Instance.IsFinish()) {
 			isStopUpdate = true;
 			playButton.SetActive(true);
 			progress.SetActive(false);
@@ -97,7 +97,7 @@ public class LoadingPanel : MonoBehaviour {
 	
 	public void ToMenuPanel() {
 		Destroy(gameObject);
-		GameManager.Instance.DynamicLoadObject("ThemePanel");
+		GameManager.Instance.DynamicLoadObject(Constants.ThemePanel);
 		AudioManager.Instance.PlaySound("loading");
 	}
 	

@@ -51,7 +51,7 @@ public class PausePanel : MonoBehaviour
         Destroy(gameObject);
 
         Messenger.DispatchEvent("DestroyGamePanel");
-        GameManager.Instance.DynamicLoadObject("LevelPanel");
+        GameManager.Instance.DynamicLoadObject(Constants.LevelPanel);
         PopupManager.Instance.ShowRateUs("quit");
 
         AudioManager.Instance.PlayMainMusic(true);

@@ -40,7 +40,7 @@ public class PopupManager : MonoBehaviour
 			showRateUs = true;
 			if (PlayerPrefs.GetInt ("maybe_later_rate", 0) == 0) 
 			{
-				GameManager.Instance.DynamicLoadObject ("RateUsPanel");
+				GameManager.Instance.DynamicLoadObject (Constants.RateUsPanel);
 				GameManager.Instance.SendEvent ("rateus_popup", "trigger", trigger);
 			} else if (PlayerPrefs.GetInt ("maybe_later_rate") == 1) 
 			{
@@ -50,7 +50,7 @@ public class PopupManager : MonoBehaviour
 				}
 
 				PlayerPrefs.SetInt ("maybe_later_rate", 0);
-				GameManager.Instance.DynamicLoadObject ("RateUsPanel");
+				GameManager.Instance.DynamicLoadObject (Constants.RateUsPanel);
 				GameManager.Instance.SendEvent ("rateus_popup", "trigger", trigger);
 			}
         }
@@ -75,7 +75,7 @@ public class PopupManager : MonoBehaviour
         {
             case 0:
 
-                GameManager.Instance.DynamicLoadObject("NotificationPanel");
+                GameManager.Instance.DynamicLoadObject(Constants.NotificationPanel);
                 GameManager.Instance.SendEvent("notification_popup", "trigger", trigger);
 
                 break;
@@ -84,7 +84,7 @@ public class PopupManager : MonoBehaviour
 
                 if (CheckPassOneWeek())
                 {
-                    GameManager.Instance.DynamicLoadObject("NotificationPanel");
+                    GameManager.Instance.DynamicLoadObject(Constants.NotificationPanel);
                     GameManager.Instance.SendEvent("notification_popup", "trigger", trigger);
                 }
 
@@ -155,7 +155,7 @@ public class PopupManager : MonoBehaviour
     public void ShowLoading(Action callback)
     {
         OnInterstitialClosed = callback;
-        adsLoading = GameManager.Instance.DynamicLoadObject("AdsLoading");
+        adsLoading = GameManager.Instance.DynamicLoadObject(Constants.AdsLoading);
     }
 
     public void ShowInterstitialAds(Action callback)
@@ -167,7 +167,7 @@ public class PopupManager : MonoBehaviour
         OnInterstitialClosed = callback;
 
         state = State.Wait;
-        adsLoading = GameManager.Instance.DynamicLoadObject("AdsLoading");
+        adsLoading = GameManager.Instance.DynamicLoadObject(Constants.AdsLoading);
         Invoke("InterstitialClosed", 5.0f);
         Native.Instance.CrashLog("InterstitialClosed");
 
@@ -210,7 +210,7 @@ public class PopupManager : MonoBehaviour
 
     public void StartGame(Action callback)
     {
-        adsLoading = GameManager.Instance.DynamicLoadObject("AdsLoading");
+        adsLoading = GameManager.Instance.DynamicLoadObject(Constants.AdsLoading);
         adsLoading.GetComponent<AdsLoading>().ShowPlayButton(callback);
     }
 

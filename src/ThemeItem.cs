@@ -82,12 +82,12 @@ public class ThemeItem : MonoBehaviour
             package.CheckReady(null);
             Packages.Instance.Current = package;
             Cache.Instance.UnloadLevel(package.name);
-            GameManager.Instance.DynamicLoadObject("LevelPanel");
+            GameManager.Instance.DynamicLoadObject(Constants.LevelPanel);
             DestroyImmediate(GameObject.Find("/Canvas/ThemePanel"));
         }
         else
         {
-            GameManager.Instance.DynamicLoadObject("SubscribePanel");
+            GameManager.Instance.DynamicLoadObject(Constants.SubscribePanel);
             GameManager.Instance.SendEvent("subscription_popup", "trigger", package.display_name);
         }
         

@@ -94,11 +94,11 @@ public class ThemePanel : MonoBehaviour
     public void Setting()
     {
         AudioManager.Instance.PlaySound();
-        GameManager.Instance.DynamicLoadObject("SettingPanel");
+        GameManager.Instance.DynamicLoadObject(Constants.SettingPanel);
     }
     public void Firebase()
     {
-        GameManager.Instance.DynamicLoadObject("FirebasePanel");
+        GameManager.Instance.DynamicLoadObject(Constants.FirebasePanel);
     }
 
     void OnDestroy()
